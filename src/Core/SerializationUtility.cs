@@ -14,6 +14,26 @@ namespace Mivolix.Core
             writer.WriteEndElement();
         }
 
+        /// <summary>
+        /// 要素の内容を整数として読み、要素の次へ進む。
+        /// </summary>
+        /// <param name="reader">要素の開始タグにあるリーダー</param>
+        /// <returns>読んだ整数</returns>
+        public static int ReadInt32(this XmlReader reader)
+        {
+            return reader.ReadElementContentAsInt();
+        }
+
+        /// <summary>
+        /// WriteBooleanElementが書いた要素の内容を読み、要素の次へ進む。
+        /// </summary>
+        /// <param name="reader">要素の開始タグにあるリーダー</param>
+        /// <returns>読んだ値</returns>
+        public static bool ReadBool(this XmlReader reader)
+        {
+            return reader.ReadElementContentAsBoolean();
+        }
+
         public static void SkipElement(XmlReader reader)
         {
             reader.Skip();

@@ -55,9 +55,9 @@ namespace Mivolix.Mail
         {
             Dictionary<string, XmlElementFoundEventHandler> foundEventDictionary = new Dictionary<string, XmlElementFoundEventHandler>();
             foundEventDictionary.Add(_Constants.XML_VERSION, delegate() { SerializationUtility.SkipElement(reader); });
-            foundEventDictionary.Add(_Constants.XML_NAME, () => Name = reader.ReadString());
-            foundEventDictionary.Add(_Constants.XML_ID, () => Id = new Guid(reader.ReadString()));
-            foundEventDictionary.Add(_Constants.XML_MAILADDRESS, () => MailAddress = reader.ReadString());
+            foundEventDictionary.Add(_Constants.XML_NAME, () => Name = reader.ReadElementString());
+            foundEventDictionary.Add(_Constants.XML_ID, () => Id = new Guid(reader.ReadElementString()));
+            foundEventDictionary.Add(_Constants.XML_MAILADDRESS, () => MailAddress = reader.ReadElementString());
 
             SerializationUtility.ParseTree(reader, foundEventDictionary, _Constants.XML_CONTACTINFO);
         }

@@ -182,21 +182,21 @@ namespace Mivolix.Mail
             Dictionary<string, XmlElementFoundEventHandler> foundEventDictionary = new Dictionary<string, XmlElementFoundEventHandler>();
             foundEventDictionary.Add(_Constants.XML_VERSION, delegate() { SerializationUtility.SkipElement(reader); });
             foundEventDictionary.Add(_Constants.XML_SMTPSERVER, () =>
-                { this.SmtpServer = reader.ReadString(); });
+                { this.SmtpServer = reader.ReadElementString(); });
             foundEventDictionary.Add(_Constants.XML_PROFILENAME, () =>
-                { this.MapiProfileName = reader.ReadString(); });
+                { this.MapiProfileName = reader.ReadElementString(); });
             foundEventDictionary.Add(_Constants.XML_AUTHENTICATIONUSERNAME, () =>
-                { this.AuthentificationUserName = reader.ReadString(); });
+                { this.AuthentificationUserName = reader.ReadElementString(); });
             foundEventDictionary.Add(_Constants.XML_AUTHENTICATIONPASSWORD, () =>
-                { this.AuthentificationPassword = KeyUtility.DecryptString(reader.ReadString(), PasswordEncryptionKey); });
+                { this.AuthentificationPassword = KeyUtility.DecryptString(reader.ReadElementString(), PasswordEncryptionKey); });
             foundEventDictionary.Add(_Constants.XML_FROMADDRESS, () =>
-                { this.FromAddress = reader.ReadString(); });
+                { this.FromAddress = reader.ReadElementString(); });
             foundEventDictionary.Add(_Constants.XML_SMTPPORT, () =>
                 { this.SmtpPort = reader.ReadInt32(); });
             foundEventDictionary.Add(_Constants.XML_ENABLE_SSL, () =>
                 { this.EnableSsl = reader.ReadBool(); });
             foundEventDictionary.Add(_Constants.XML_MODE, () =>
-                { this.Mode = (MailMode)Enum.Parse(typeof(MailMode), reader.ReadString(), true); });
+                { this.Mode = (MailMode)Enum.Parse(typeof(MailMode), reader.ReadElementString(), true); });
             foundEventDictionary.Add(_Constants.XML_USE_DIALOG, () =>
                 { this.UseMapiDialog = reader.ReadBool(); });
             SerializationUtility.ParseTree(reader, foundEventDictionary, _Constants.XML_ACTION);

@@ -6,7 +6,7 @@ using Mivolix.Core;
 
 namespace Mivolix.Mail
 {
-    internal class MailActionBase
+    public class MailActionBase
     {
         #region メンバ変数群
         List<string> recipients = new List<string>();
