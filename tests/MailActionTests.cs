@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using Mivolix.Action;
 using Mivolix.Mail;
@@ -19,7 +20,7 @@ namespace Mivolix.Tests
         /// <summary>
         /// 添付ファイルと、それを送るテンプレートファイルを書き、テンプレートのパスを返す。
         /// </summary>
-        internal static string WriteTemplate(string mode, int port, string sender)
+        private static string WriteTemplate(string mode, int port, string sender)
         {
             string folder = Directory.CreateTempSubdirectory().FullName;
             string attachment = Path.Combine(folder, "report.txt");
@@ -96,6 +97,31 @@ namespace Mivolix.Tests
                 return saved;
             });
             AssertTemplateMail(mail, "backend@example.com");
+        }
+
+        [DllImport("libc.so.6")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        [Fact]
+        public void MapiModeHandsTheMailToSimpleMapi()
+        {
+            string record = Path.GetTempFileName();
+            setenv("MAPI_STUB_OUTPUT", record, 1);
+            string template = WriteTemplate("Mapi", 25, "backend@example.com");
+            new ActionFactory().Create(MailActionType, template).Execute();
+
+            string attachment = Path.Combine(Path.GetDirectoryName(template), "report.txt");
+            Assert.Equal(new[] { "profile: Office", "flags: 0x8 MAPI_DIALOG",
+                "recipient: class 1 alice@example.com", "recipient: class 1 bob@example.com",
+                "subject: Weekly report", "body: See the report.", "attachment: " + attachment }, File.ReadAllLines(record));
+        }
+
+        [Fact]
+        public void MapiFailureEndsInAnException()
+        {
+            setenv("MAPI_STUB_OUTPUT", "/nonexistent/record", 1);
+            IAction action = new ActionFactory().Create(MailActionType, WriteTemplate("Mapi", 25, ""));
+            Assert.Contains("MAPISendMail", Assert.Throws<InvalidOperationException>(action.Execute).Message);
         }
 
         [Fact]

@@ -26,7 +26,14 @@ namespace Mivolix.Mail
         /// </summary>
         public void Execute()
         {
-            this.SendBySmtp();
+            if (this.m_account.Mode == MailMode.Mapi)
+            {
+                this.SendByMapi();
+            }
+            else
+            {
+                this.SendBySmtp();
+            }
         }
 
         #endregion
@@ -61,6 +68,48 @@ namespace Mivolix.Mail
                 }
                 client.Send(message);
             }
+        }
+
+        /// <summary>
+        /// アカウントのMAPIプロファイルでメールを送信する。
+        /// </summary>
+        private void SendByMapi()
+        {
+            List<SimpleMapi.MapiRecipDesc> recipients = new List<SimpleMapi.MapiRecipDesc>();
+            foreach (string recipient in this.EnumerateRecipients())
+            {
+                recipients.Add(new SimpleMapi.MapiRecipDesc { ulRecipClass = SimpleMapi.MAPI_TO, lpszName = recipient, lpszAddress = recipient });
+            }
+            List<SimpleMapi.MapiFileDesc> files = new List<SimpleMapi.MapiFileDesc>();
+            foreach (string attachment in this.EnumerateAttachments())
+            {
+                files.Add(new SimpleMapi.MapiFileDesc { nPosition = uint.MaxValue, lpszPathName = attachment });
+            }
+
+            IntPtr session;
+            SimpleMapi.Check("MAPILogon", SimpleMapi.MAPILogon(IntPtr.Zero, this.m_account.MapiProfileName, null, 0, 0, out session));
+            SimpleMapi.MapiMessage message = new SimpleMapi.MapiMessage
+            {
+                lpszSubject = this.GetSubject(),
+                lpszNoteText = this.GetBody(),
+                nRecipCount = (uint)recipients.Count,
+                lpRecips = SimpleMapi.AllocArray(recipients),
+                nFileCount = (uint)files.Count,
+                lpFiles = SimpleMapi.AllocArray(files),
+            };
+            uint result;
+            try
+            {
+                result = SimpleMapi.MAPISendMail(session, IntPtr.Zero, message, this.m_account.UseMapiDialog ? SimpleMapi.MAPI_DIALOG : 0, 0);
+            }
+            finally
+            {
+                SimpleMapi.FreeArray<SimpleMapi.MapiRecipDesc>(message.lpRecips, recipients.Count);
+                SimpleMapi.FreeArray<SimpleMapi.MapiFileDesc>(message.lpFiles, files.Count);
+            }
+            uint logoff = SimpleMapi.MAPILogoff(session, IntPtr.Zero, 0, 0);
+            SimpleMapi.Check("MAPISendMail", result);
+            SimpleMapi.Check("MAPILogoff", logoff);
         }
 
         #endregion
