@@ -41,7 +41,7 @@ namespace Mivolix.Core
 
         public static void ParseTree(XmlReader reader, Dictionary<String, XmlElementFoundEventHandler> foundEventDictionary, string stopElementName)
         {
-            int sp = reader.Depth;
+            int startDepth = reader.Depth;
             reader.Read();
             do
             {
@@ -58,7 +58,7 @@ namespace Mivolix.Core
                     return;
                 }
 
-            } while (!(sp == reader.Depth && XmlNodeType.EndElement == reader.NodeType && reader.Name.Equals(stopElementName)));
+            } while (!(startDepth == reader.Depth && XmlNodeType.EndElement == reader.NodeType && reader.Name.Equals(stopElementName)));
             
             reader.ReadEndElement();
         }

@@ -25,7 +25,7 @@ namespace Mivolix.Mail
                 try
                 {
                     //暗号化
-                    string cipher = FromByteArray(data, DES);
+                    string cipher = EncryptToBase64(data, DES);
                     return cipher;
                 }
                 catch (ArgumentException)
@@ -42,7 +42,7 @@ namespace Mivolix.Mail
         /// <param name="data">暗号化するバイト型配列</param>
         /// <param name="DES">暗号化サービスプロバイダ</param>
         /// <returns>暗号化したデータのBASE64文字列</returns>
-        private static string FromByteArray(byte[] data, DESCryptoServiceProvider DES)
+        private static string EncryptToBase64(byte[] data, DESCryptoServiceProvider DES)
         {
             using (MemoryStream ms = new MemoryStream())
             {
@@ -78,11 +78,11 @@ namespace Mivolix.Mail
                 try
                 {
                     //キーをバイトに変換
-                    byte[] temp = Encoding.UTF8.GetBytes(key);
+                    byte[] keyText = Encoding.UTF8.GetBytes(key);
 
                     //暗号化キー作成（0埋め）
-                    DES.Key = ArraySizing(temp, DES.Key.Length);
-                    DES.IV = ArraySizing(temp, DES.IV.Length);
+                    DES.Key = ArraySizing(keyText, DES.Key.Length);
+                    DES.IV = ArraySizing(keyText, DES.IV.Length);
 
                     //バイナリ配列に変換
                     byte[] data = Convert.FromBase64String(message);
@@ -90,7 +90,7 @@ namespace Mivolix.Mail
                     //バイナリデータをメモリストリームに格納
                     using (System.IO.MemoryStream msDecrypt = new System.IO.MemoryStream(data))
                     {
-                        return ToByteArray(DES , msDecrypt);
+                        return DecryptToString(DES , msDecrypt);
                     }
                 }
                 catch (ArgumentException)
@@ -107,7 +107,7 @@ namespace Mivolix.Mail
         /// <param name="DES">暗号化サービスプロバイダ</param>
         /// <param name="msDecrypt">バイナリデータを保持するメモリストリーム</param>
         /// <returns>復号したデータが格納されたstring</returns>
-        private static string ToByteArray(DESCryptoServiceProvider DES , MemoryStream msDecrypt)
+        private static string DecryptToString(DESCryptoServiceProvider DES , MemoryStream msDecrypt)
         {
             //復号化オブジェクトの取得
             using (ICryptoTransform dec = DES.CreateDecryptor())
@@ -165,8 +165,8 @@ namespace Mivolix.Mail
             {
                 try
                 {
-                    string encryptSting = EncryptString(value, keyString);
-                    writer.WriteElementString(Elementname, encryptSting);
+                    string encryptedString = EncryptString(value, keyString);
+                    writer.WriteElementString(Elementname, encryptedString);
                 }
                 catch (CryptographicException)
                 {
