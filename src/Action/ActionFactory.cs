@@ -1,5 +1,4 @@
 using System;
-using Mivolix.Action;
 using System.IO;
 
 namespace Mivolix.Action
@@ -50,8 +49,7 @@ namespace Mivolix.Action
             System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(Mail.MailActionImpl));
             using (StreamReader streamReader = new StreamReader(fileName))
             {
-                Mail.MailActionImpl action = (Mail.MailActionImpl)serializer.Deserialize(streamReader);
-                return action;
+                return (Mail.MailActionImpl)serializer.Deserialize(streamReader);
             }
         }
 

@@ -25,8 +25,7 @@ namespace Mivolix.Mail
                 try
                 {
                     //暗号化
-                    string cipher = EncryptToBase64(data, DES);
-                    return cipher;
+                    return EncryptToBase64(data, DES);
                 }
                 catch (ArgumentException)
                 {
@@ -118,8 +117,7 @@ namespace Mivolix.Mail
                     //文字変換
                     using (StreamReader sr = new StreamReader(csDecrypt, Encoding.UTF8))
                     {
-                        string text = sr.ReadToEnd();
-                        return text;
+                        return sr.ReadToEnd();
                     }
                 }
             }

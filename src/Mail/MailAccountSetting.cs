@@ -178,7 +178,6 @@ namespace Mivolix.Mail
 
         public void ReadXml(XmlReader reader)
         {
-            Version NewVersion = new Version(_Constants.CURRENT_VERSION.VERSION);
             Dictionary<string, XmlElementFoundEventHandler> foundEventDictionary = new Dictionary<string, XmlElementFoundEventHandler>();
             foundEventDictionary.Add(_Constants.XML_VERSION, delegate() { SerializationUtility.SkipElement(reader); });
             foundEventDictionary.Add(_Constants.XML_SMTPSERVER, () =>
